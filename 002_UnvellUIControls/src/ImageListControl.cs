@@ -283,7 +283,7 @@ namespace Unvell.UIControls
 			set { dropPanel = value; }
 		}
 
-		public SmallImageListPanel ImageListPanel
+		public ImageListControl ImageListPanel
 		{
 			get { return dropPanel.ImageListPanel; }
 		}
@@ -635,7 +635,7 @@ namespace Unvell.UIControls
 	{
 		ToolStripControlHost host;
 
-		public SmallImageListMenuItem(SmallImageListPanel panel)
+		public SmallImageListMenuItem(ImageListControl panel)
 		{
 			this.AutoSize = false;
 			this.Tag = true;
@@ -647,15 +647,15 @@ namespace Unvell.UIControls
 	}
 
 	/// <summary>
-	/// Drop-down that hosts a SmallImageListPanel filling its client area and passes the panel's
+	/// Drop-down that hosts an ImageListControl filling its client area and passes the panel's
 	/// clicks on as its own ImageClicked.
 	/// </summary>
 	public class SmallImageListWindow : ToolStripDropDown
 	{
 		ToolStripControlHost controlHost;
-		private SmallImageListPanel imageListPanel = new SmallImageListPanel();
+		private ImageListControl imageListPanel = new ImageListControl();
 
-		public SmallImageListPanel ImageListPanel { get { return this.imageListPanel; } }
+		public ImageListControl ImageListPanel { get { return this.imageListPanel; } }
 
 		public SmallImageListWindow()
 		{
@@ -684,7 +684,7 @@ namespace Unvell.UIControls
 		{
 			get
 			{
-				return this.imageListPanel.SelectedImageItem;
+				return this.imageListPanel.CheckedItem;
 			}
 		}
 
