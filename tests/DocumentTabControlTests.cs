@@ -11,13 +11,6 @@ using Xunit;
 
 public class DocumentTabControlTests : IDisposable
 {
-	class TestTabControl : DocumentTabControl
-	{
-		public void Press(MouseButtons button, Point p) { OnMouseDown(new MouseEventArgs(button, 1, p.X, p.Y, 0)); }
-		public void Drag(MouseButtons button, Point p) { OnMouseMove(new MouseEventArgs(button, 0, p.X, p.Y, 0)); }
-		public void Release(MouseButtons button, Point p) { OnMouseUp(new MouseEventArgs(button, 1, p.X, p.Y, 0)); }
-	}
-
 	class View : IControlView
 	{
 		public string Title { get; set; }
@@ -26,7 +19,7 @@ public class DocumentTabControlTests : IDisposable
 	}
 
 	readonly Form form = new Form { Width = 700, Height = 200 };
-	readonly TestTabControl tabControl = new TestTabControl { Dock = DockStyle.Top, Height = 30 };
+	readonly DocumentTabControl tabControl = new DocumentTabControl { Dock = DockStyle.Top, Height = 30 };
 
 	public DocumentTabControlTests()
 	{
@@ -125,8 +118,8 @@ public class DocumentTabControlTests : IDisposable
 		int selected = 0;
 		tabControl.TabSelected += (s, e) => selected++;
 
-		tabControl.Press(MouseButtons.Left, Body(Tabs[1]));
-		tabControl.Release(MouseButtons.Left, Body(Tabs[1]));
+		Mouse.Send(tabControl, "OnMouseDown", MouseButtons.Left, Body(Tabs[1]));
+		Mouse.Send(tabControl, "OnMouseUp", MouseButtons.Left, Body(Tabs[1]));
 		Assert.Equal(1, selected);
 		Assert.Equal(1, tabControl.SelectedTabIndex);
 		Assert.Same(second, tabControl.SelectedControlView);
@@ -149,20 +142,20 @@ public class DocumentTabControlTests : IDisposable
 		tabControl.TabCloseButtonClicked += (s, e) => closed = e.TabIndex;
 		tabControl.NewTabClick += (s, e) => newTab++;
 
-		tabControl.Press(MouseButtons.Left, CloseBox(Tabs[1]));
-		tabControl.Release(MouseButtons.Left, CloseBox(Tabs[1]));
+		Mouse.Send(tabControl, "OnMouseDown", MouseButtons.Left, CloseBox(Tabs[1]));
+		Mouse.Send(tabControl, "OnMouseUp", MouseButtons.Left, CloseBox(Tabs[1]));
 		Assert.Equal(1, closed);
 
 		var newTabButton = new Point(Tabs[1].Bound.Right + 13, 12);
-		tabControl.Press(MouseButtons.Left, newTabButton);
-		tabControl.Release(MouseButtons.Left, newTabButton);
+		Mouse.Send(tabControl, "OnMouseDown", MouseButtons.Left, newTabButton);
+		Mouse.Send(tabControl, "OnMouseUp", MouseButtons.Left, newTabButton);
 		Assert.Equal(1, newTab);
 
 		using (var menu = new ContextMenuStrip())
 		{
 			menu.Items.Add("Close");
 			tabControl.TabContextMenuStrip = menu;
-			tabControl.Press(MouseButtons.Right, Body(Tabs[0]));
+			Mouse.Send(tabControl, "OnMouseDown", MouseButtons.Right, Body(Tabs[0]));
 			Assert.True(menu.Visible);
 			menu.Close();
 		}
@@ -176,9 +169,9 @@ public class DocumentTabControlTests : IDisposable
 		tabControl.AddTab("A");
 		var end = new Point(Tabs[2].Bound.Right + 5, 15);
 
-		tabControl.Press(MouseButtons.Left, Body(Tabs[0]));
-		tabControl.Drag(MouseButtons.Left, end);
-		tabControl.Release(MouseButtons.Left, end);
+		Mouse.Send(tabControl, "OnMouseDown", MouseButtons.Left, Body(Tabs[0]));
+		Mouse.Send(tabControl, "OnMouseMove", MouseButtons.Left, end);
+		Mouse.Send(tabControl, "OnMouseUp", MouseButtons.Left, end);
 
 		Assert.Equal(new[] { "B", "C", "A" }, Tabs.Select(t => t.Text));
 		Assert.Equal(0, Tabs[0].Bound.Left);
@@ -202,9 +195,7 @@ public class DocumentTabControlTests : IDisposable
 
 	void Hold(Control button)
 	{
-		var args = new MouseEventArgs(MouseButtons.Left, 1, 8, 8, 0);
-		var onMouse = typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance);
-		onMouse.Invoke(button, new object[] { args });
+		Mouse.Send(button, "OnMouseDown", MouseButtons.Left, new Point(8, 8));
 
 		int left = int.MinValue;
 		for (int i = 0; i < 500 && left != Tabs[0].Bound.Left; i++)
@@ -217,6 +208,6 @@ public class DocumentTabControlTests : IDisposable
 			}
 		}
 
-		typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(button, new object[] { args });
+		Mouse.Send(button, "OnMouseUp", MouseButtons.Left, new Point(8, 8));
 	}
 }

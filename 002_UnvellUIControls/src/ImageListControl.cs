@@ -130,11 +130,9 @@ namespace Unvell.UIControls
 				}
 				else
 				{
-					// Row count here is Count / (itemsInLine + 1) + 1, which is not the same as
-					// the number of rows OnPaint draws. Example: width 84, 16px images gives 4 per
-					// line; with 5 items this is 5/5+1 = 1 row, while OnPaint wraps the fifth item
-					// onto a second row.
-					this.Height = space + (imageList.Count / (this.itemsInLine + 1) + 1) * (imageSize.Height + space);
+					// Rows are the items divided by itemsInLine, rounded up, as OnPaint wraps them.
+					// Example: width 84, 16px images gives 4 per line; 9 items make 3 rows.
+					this.Height = space + ((imageList.Count + this.itemsInLine - 1) / this.itemsInLine) * (imageSize.Height + space);
 				}
 			}
 
@@ -642,6 +640,7 @@ namespace Unvell.UIControls
 			this.Margin = this.Padding = new Padding(1);
 			host = new ToolStripControlHost(panel);
 			host.AutoSize = false;
+			this.DropDownItems.Add(host);
 			this.Size = panel.Size;
 		}
 	}
