@@ -186,28 +186,28 @@ public class DocumentTabControlTests : IDisposable
 		var scrollLeftButton = tabControl.Controls[0];
 		var scrollRightButton = tabControl.Controls[1];
 
-		Hold(scrollRightButton);
+		Hold(scrollRightButton, () => Tabs.Last().Bound.Right <= scrollLeftButton.Left - 50);
 		Assert.InRange(Tabs.Last().Bound.Right, scrollLeftButton.Left - 59, scrollLeftButton.Left - 50);
 
-		Hold(scrollLeftButton);
+		Hold(scrollLeftButton, () => Tabs[0].Bound.Left >= 0);
 		Assert.Equal(0, Tabs[0].Bound.Left);
 	}
 
-	void Hold(Control button)
+	static void Hold(Control button, Func<bool> done)
 	{
 		Mouse.Send(button, "OnMouseDown", MouseButtons.Left, new Point(8, 8));
 
-		int left = int.MinValue;
-		for (int i = 0; i < 500 && left != Tabs[0].Bound.Left; i++)
-		{
-			left = Tabs[0].Bound.Left;
-			for (int j = 0; j < 5; j++)
-			{
-				System.Threading.Thread.Sleep(15);
-				Application.DoEvents();
-			}
-		}
+		var until = DateTime.Now.AddSeconds(10);
+		while (!done() && DateTime.Now < until) Pump();
+		// Held on a while longer, a scroll that does not stop at its end would show.
+		for (int i = 0; i < 10; i++) Pump();
 
 		Mouse.Send(button, "OnMouseUp", MouseButtons.Left, new Point(8, 8));
+	}
+
+	static void Pump()
+	{
+		System.Threading.Thread.Sleep(10);
+		Application.DoEvents();
 	}
 }
