@@ -68,7 +68,7 @@ namespace Example
 			var statusStrip = new StatusStrip();
 			statusStrip.Items.Add(statusLabel);
 
-			tabControl.NewTabClick += (s, e) => AddView(LangResource.untitled + " " + (++untitledCount));
+			tabControl.NewTabClick += (s, e) => AddView();
 			tabControl.TabCloseButtonClicked += (s, e) => RemoveTab(e.TabIndex);
 			tabControl.TabSelected += (s, e) => ShowSelectedView();
 			tabControl.TabContextMenuStrip = new ContextMenuStrip();
@@ -83,8 +83,8 @@ namespace Example
 			this.Controls.Add(toolStrip);
 			this.Controls.Add(menuStrip);
 
-			AddView(LangResource.untitled + " " + (++untitledCount));
-			AddView(LangResource.untitled + " " + (++untitledCount));
+			AddView();
+			AddView();
 		}
 
 		private static void AddShapes(Func<string, Image, Type, ImageItemInfo> addImage, int from, int to)
@@ -102,9 +102,9 @@ namespace Example
 			}
 		}
 
-		private void AddView(string title)
+		private void AddView()
 		{
-			var view = new TextView(title);
+			var view = new TextView(LangResource.untitled + " " + (++untitledCount));
 			view.Control.TextChanged += (s, e) => tabControl.UpdateTabChangedState(view, true);
 			tabControl.AddTab(view);
 			tabControl.SelectTab(view);
