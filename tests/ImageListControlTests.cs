@@ -92,6 +92,7 @@ public class ImageListControlTests : IDisposable
 		{
 			var item = new SmallImageListToolStripItem();
 			form.Disposed += (s, e) => item.DropPanel.Dispose();
+			strip.Items.Add(new ToolStripButton("Go"));
 			strip.Items.Add(item);
 			form.Controls.Add(strip);
 			for (int i = 0; i < 3; i++) item.AddImage("Strip " + i, new Bitmap(16, 16), (Type)null);

@@ -556,7 +556,7 @@ namespace Unvell.UIControls
 		{
 			// Presses left of the button area (26px plus text width from the right edge) select an
 			// image; everything else opens the drop-down.
-			if (e.X < this.Bounds.Right - 26 - this.moreButtonWidth)
+			if (e.X < this.Width - 26 - this.moreButtonWidth)
 			{
 				hoverIndex = GetIndexByPos(e.X, e.Y);
 				if (hoverIndex != -1)
