@@ -113,8 +113,9 @@ namespace Example
 		private void RemoveTab(int index)
 		{
 			tabControl.RemoveTab(index);
-			// The tab now at the removed one's index, if any, becomes the selected one.
-			tabControl.SelectedControlView = tabControl.SelectedControlView;
+			// Closing the selected tab selects the one now at its index, else the one before it.
+			if (tabControl.SelectedControlView == null) tabControl.SelectedTabIndex = index;
+			if (tabControl.SelectedControlView == null) tabControl.SelectedTabIndex = index - 1;
 			ShowSelectedView();
 		}
 

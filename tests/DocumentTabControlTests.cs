@@ -109,6 +109,24 @@ public class DocumentTabControlTests : IDisposable
 	}
 
 	[Fact]
+	public void RemoveTabKeepsSelectionOnItsView()
+	{
+		var selected = new View { Title = "Selected" };
+		tabControl.AddTab(new View { Title = "After" });
+		tabControl.AddTab(selected);
+		tabControl.AddTab("Before");
+		tabControl.SelectTab(selected);
+
+		tabControl.RemoveTab(0);
+		Assert.Equal(0, tabControl.SelectedTabIndex);
+		Assert.Same(selected, tabControl.SelectedControlView);
+
+		tabControl.RemoveTab(selected);
+		Assert.Equal(-1, tabControl.SelectedTabIndex);
+		Assert.Null(tabControl.SelectedControlView);
+	}
+
+	[Fact]
 	public void ClickAndViewSelectTabs()
 	{
 		var first = new View { Title = "First" };

@@ -378,6 +378,10 @@ namespace Unvell.UIControls
 
                 lock (tabs) tabs.RemoveAt(index);
 
+                // The selected index follows its tab; removing the selected tab leaves none selected.
+                if (index < selectedTabIndex) selectedTabIndex--;
+                else if (index == selectedTabIndex) selectedTabIndex = -1;
+
                 for (int i = index; i < this.tabs.Count; i++)
                 {
                     // Later tabs move left by the removed tab's width minus the overlap, the
@@ -764,10 +768,10 @@ namespace Unvell.UIControls
 			using (Graphics g = Graphics.FromHwnd(this.Handle))
 			{
 				// Hit testing follows the paint order in reverse: selected tabs first, then for
-				// the others the last match in the list.
+				// the others the first match in the list, as earlier tabs are painted on top.
 				var tab = SelectedTab.Reverse().FirstOrDefault(t => t.HitTest(p, g));
                 if(tab == null)
-				    tab = this.tabs.Except(SelectedTab).LastOrDefault(t => t.HitTest(p, g));
+				    tab = this.tabs.Except(SelectedTab).FirstOrDefault(t => t.HitTest(p, g));
 				return tab;
 			}
 		}
