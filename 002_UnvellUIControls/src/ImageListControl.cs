@@ -82,7 +82,11 @@ namespace Unvell.UIControls
 		{
 			try
 			{
-				return this.AddImage(name, Image.FromStream(stream), type);
+				// The image is copied, as an image read from a stream needs that stream open while it lives.
+				using (var image = Image.FromStream(stream))
+				{
+					return this.AddImage(name, new Bitmap(image), type);
+				}
 			}
 			catch { return null; }
 		}
@@ -452,7 +456,11 @@ namespace Unvell.UIControls
 		{
 			try
 			{
-				return this.AddImage(name, Image.FromStream(stream), type);
+				// The image is copied, as an image read from a stream needs that stream open while it lives.
+				using (var image = Image.FromStream(stream))
+				{
+					return this.AddImage(name, new Bitmap(image), type);
+				}
 			}
 			catch { return null; }
 		}
