@@ -109,13 +109,15 @@ public class DocumentTabControlTests : IDisposable
 	}
 
 	[Fact]
-	public void RemoveTabKeepsSelectionOnItsView()
+	public void SelectedIndexFollowsItsTab()
 	{
 		var selected = new View { Title = "Selected" };
 		tabControl.AddTab(new View { Title = "After" });
 		tabControl.AddTab(selected);
-		tabControl.AddTab("Before");
 		tabControl.SelectTab(selected);
+		tabControl.AddTab("Before");
+		Assert.Equal(1, tabControl.SelectedTabIndex);
+		Assert.Same(selected, tabControl.SelectedControlView);
 
 		tabControl.RemoveTab(0);
 		Assert.Equal(0, tabControl.SelectedTabIndex);

@@ -245,6 +245,9 @@ namespace Unvell.UIControls
 
 			tabs.Insert(index, tab);
 
+			// The selected index, where it names a tab, follows that tab past the inserted one.
+			if (index <= selectedTabIndex && selectedTabIndex < tabs.Count - 1) selectedTabIndex++;
+
 			for (int i = index + 1; i < tabs.Count; i++)
 			{
 				// Each later tab moves right by the new width minus the overlap. For example, a
