@@ -212,8 +212,7 @@ namespace Unvell.UIControls
 
 				if (this.isCloseHover)
 				{
-					Rectangle r = this.closeRect;
-					g.DrawRectangle(Pens.Black, r);
+					g.DrawRectangle(Pens.Black, this.closeRect);
 				}
 			}
 

@@ -136,10 +136,9 @@ namespace Unvell.UIControls
 				var firstTab = tabs.First();
 				if (firstTab.Bound.Left < 0)
 				{
-					var newFirstTab = tabs.First();
 					// Scrolling left moves by at most 10 pixels and stops exactly when the first
 					// tab reaches x = 0, so the strip never goes past its left edge.
-					int delta = -newFirstTab.Bound.Left;
+					int delta = -firstTab.Bound.Left;
 					if (delta > 10) delta = 10;
 					lock (tabs) tabs.ForEach(t => t.Offset(delta));
 					newTabRect.Offset(delta, 0);
@@ -596,16 +595,14 @@ namespace Unvell.UIControls
 				if (this.hoverTab != null)
 				{
 
-					Point p = e.Location;
-					isCloseHover = this.hoverTab.CloseRect.Contains(p);
+					isCloseHover = this.hoverTab.CloseRect.Contains(e.Location);
 					if (this.isLastCloseHover != this.isCloseHover)
 					{
 						this.hoverTab.IsCloseHover = this.isCloseHover;
 						this.isLastCloseHover = this.isCloseHover;
 
 						// update close button of last hover tab
-						Rectangle rc = this.hoverTab.Bound;
-						this.Invalidate(rc);
+						this.Invalidate(this.hoverTab.Bound);
 					}
 				}
 				else

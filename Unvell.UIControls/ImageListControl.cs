@@ -330,9 +330,7 @@ namespace Unvell.UIControls
 		{
 			Graphics g = e.Graphics;
 
-			int dx = 0, dy = 0;
-
-			Rectangle rectDrawFrame = new Rectangle(dx, dy, this.Size.Width, this.Size.Height);
+			Rectangle rectDrawFrame = new Rectangle(0, 0, this.Size.Width, this.Size.Height);
 
 			g.FillRectangle(Brushes.White, rectDrawFrame);
 
