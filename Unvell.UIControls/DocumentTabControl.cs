@@ -53,7 +53,7 @@ namespace Unvell.UIControls
 
 		private Rectangle newTabRect = new Rectangle(15, 4, 16, 16);
 
-		#region Constuctors
+		#region Constructors
 		/// <summary>
 		/// Create new instance of DocumentTabControl object.
 		/// </summary>
@@ -175,7 +175,7 @@ namespace Unvell.UIControls
 		/// <param name="e">Event arguments.</param>
 		protected override void OnResize(EventArgs e)
 		{
-			scrollLeftButton.Location = new System.Drawing.Point(
+			scrollLeftButton.Location = new Point(
 				this.ClientRectangle.Right - 35, 
 				this.ClientRectangle.Top + this.ClientRectangle.Height / 2 - 8);
             scrollRightButton.Location = new Point(

@@ -15,7 +15,7 @@ namespace Unvell.UIControls
 	{
 		private static readonly int space = 4;
 
-		public System.Drawing.Size ImageSize
+		public Size ImageSize
 		{
 			get { return imageSize; }
 			set { imageSize = value; }
@@ -29,7 +29,7 @@ namespace Unvell.UIControls
 		public ImageListControl()
 		{
 			this.DoubleBuffered = true;
-			this.Dock = System.Windows.Forms.DockStyle.Top;
+			this.Dock = DockStyle.Top;
 			this.Height = 16;
 			this.BackColor = Color.White;
 		}
@@ -262,18 +262,18 @@ namespace Unvell.UIControls
 	public class SmallImageListToolStripItem : ToolStripItem
 	{
 		private List<ImageItemInfo> imageList = new List<ImageItemInfo>();
-		private System.Drawing.Size imageSize = new Size(16, 16);
+		private Size imageSize = new Size(16, 16);
 		private SmallImageListWindow dropPanel = new SmallImageListWindow();
 		private int hoverIndex = -1, lastHoverIndex = -1;
 		private bool isPressed = false;
-		private static readonly System.Drawing.Font moreButtonFont = new Font(FontFamily.GenericSansSerif, 8);
+		private static readonly Font moreButtonFont = new Font(FontFamily.GenericSansSerif, 8);
 		private static readonly int space = 4;
 		private int checkedIndex = -1;
 		private ImageItemInfo checkedItem = null;
 		private string moreText = string.Empty;
 		private int moreButtonWidth = 0;
 
-		public System.Drawing.Size ImageSize
+		public Size ImageSize
 		{
 			get { return imageSize; }
 			set { imageSize = value; }
@@ -310,9 +310,9 @@ namespace Unvell.UIControls
 			dropPanel.VisibleChanged += dropPanel_VisibleChanged;
 		}
 
-		public override System.Drawing.Size GetPreferredSize(System.Drawing.Size constrainingSize)
+		public override Size GetPreferredSize(Size constrainingSize)
 		{
-			return new System.Drawing.Size(300, 23);
+			return new Size(300, 23);
 		}
 
 		void dropPanel_VisibleChanged(object sender, EventArgs e)
@@ -668,8 +668,8 @@ namespace Unvell.UIControls
 			this.Margin = this.Padding = new Padding(1);
 			this.AutoSize = false;
 
-			imageListPanel.Dock = System.Windows.Forms.DockStyle.Fill;
-			imageListPanel.Location = new System.Drawing.Point(0, 0);
+			imageListPanel.Dock = DockStyle.Fill;
+			imageListPanel.Location = new Point(0, 0);
 
 			imageListPanel.ImageClicked += (s, e) =>
 			{
