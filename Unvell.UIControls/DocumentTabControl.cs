@@ -439,7 +439,7 @@ namespace Unvell.UIControls
                 // of them.
                 tabs.Where(t => !t.IsSelected && e.Graphics.IsVisible(t.Bound)).Reverse().ToList().ForEach(t => t.Draw(e.Graphics));
 
-                this.SelectedTab.Reverse().Where(t => e.Graphics.IsVisible(t.Bound)).ToList().ForEach(t => t.Draw(e.Graphics));
+                this.SelectedTabs.Reverse().Where(t => e.Graphics.IsVisible(t.Bound)).ToList().ForEach(t => t.Draw(e.Graphics));
 
                 // The drop marker is hidden at the dragged tab's own index and the slot just after
                 // it, because dropping there would leave the order unchanged.
@@ -755,7 +755,7 @@ namespace Unvell.UIControls
 			if (this.tabSelectedHandler != null) this.tabSelectedHandler(this, null);
         }
 
-        internal IEnumerable<DocumentTab> SelectedTab
+        internal IEnumerable<DocumentTab> SelectedTabs
         {
             get
             {
@@ -769,9 +769,9 @@ namespace Unvell.UIControls
 			{
 				// Hit testing follows the paint order in reverse: selected tabs first, then for
 				// the others the first match in the list, as earlier tabs are painted on top.
-				var tab = SelectedTab.Reverse().FirstOrDefault(t => t.HitTest(p, g));
+				var tab = SelectedTabs.Reverse().FirstOrDefault(t => t.HitTest(p, g));
                 if(tab == null)
-				    tab = this.tabs.Except(SelectedTab).FirstOrDefault(t => t.HitTest(p, g));
+				    tab = this.tabs.Except(SelectedTabs).FirstOrDefault(t => t.HitTest(p, g));
 				return tab;
 			}
 		}
