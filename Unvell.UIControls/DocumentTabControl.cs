@@ -515,7 +515,7 @@ namespace Unvell.UIControls
 						currentHoverIndex = selectedTabIndex;
 					}
 				}
-                else if (e.Button == MouseButtons.Right && hitTab != null)
+                else if (e.Button == MouseButtons.Right)
                 {
                     Point location = this.PointToScreen(e.Location);
                     if (TabContextMenuStrip != null) TabContextMenuStrip.Show(location);
@@ -635,7 +635,7 @@ namespace Unvell.UIControls
 				&& e.Button == MouseButtons.Left
 				&& this.currentHoverIndex != this.tabs.IndexOf(currentTab))
 			{
-				var ct = currentTab; // recode current tab
+				var ct = currentTab; // record current tab
 				// calculate offset
 				if (currentHoverIndex > tabs.IndexOf(ct)) currentHoverIndex--;
 
